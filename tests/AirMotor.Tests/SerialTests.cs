@@ -99,6 +99,12 @@ namespace AirMotor.Tests
             device.Send("raw 01 05 89 90");
             Assert.Equal(0x83, Next<StandBaseData>().Cmd);
 
+            // split just before the last checksum byte
+            device.Send("raw 55 AA 84 01 05 8A");
+            Thread.Sleep(400);
+            device.Send("raw 93");
+            Assert.Equal(0x84, Next<StandBaseData>().Cmd);
+
             StandBaseData extra;
             Assert.False(frames.TryTake(out extra, 300));
         }

@@ -146,7 +146,7 @@ namespace AirMotor.Service.Impl
                     if (0x80 <= cmd && 0x8f >= cmd)
                     {
                         byte datalen = buf[begindex + 3];
-                        if (datalen <= DATA_LEN_MAX && begindex + PACKAGE_START + datalen < reallen)
+                        if (datalen <= DATA_LEN_MAX && begindex + PACKAGE_START + datalen + 2 < reallen)
                         {
                             if (checkSum(buf, begindex + 2, datalen + 2))
                             {
