@@ -18,6 +18,7 @@ namespace AirMotor.Tests
     public class SerialTests : IDisposable
     {
         private const string TELEMETRY = "80 84 03 6A FF 08 07 14 1E C8 0A 01 02 03 04 D2 04 09 70 D5 60 45 D0 E5 C8 17 7E 02";
+        private const string TELEMETRY_FRAME = "55 AA 80 1B 84 03 6A FF 08 07 14 1E C8 0A 01 02 03 04 D2 04 09 70 D5 60 45 D0 E5 C8 17 7E 02 85 19";
 
         private readonly DeviceStandIn device = new DeviceStandIn();
         private readonly DataProcess dataProcess = (DataProcess)DataProcess.GetInstance();
@@ -138,6 +139,9 @@ namespace AirMotor.Tests
             device.Send("boot " + received);
 
             dataProcess.PauseStandWork();
+            // forty telemetry frames (1320 bytes) that came in before the reader paused wait in the port
+            Thread.Sleep(300);
+            device.Send("raw " + string.Join(" ", Enumerable.Repeat(TELEMETRY_FRAME, 40)));
             var result = dataProcess.YmodemUploadFile(firmware);
             dataProcess.ResumeStandWork();
             dataProcess.OnRecivedUpdateCmd -= onUpdate;
@@ -158,6 +162,20 @@ namespace AirMotor.Tests
 
             Assert.False(result.Status);
             Assert.Equal("程序未进入BootLoader模式!", result.Massage);
+        }
+
+        [Fact]
+        public void DisconnectWhilePausedClosesThePort()
+        {
+            string pts = new FileInfo(device.Link).LinkTarget;
+            Func<bool> portOpen = () => Directory.GetFiles("/proc/self/fd").Any(fd => new FileInfo(fd).LinkTarget == pts);
+            Assert.True(portOpen());
+
+            dataProcess.PauseStandWork();
+            Thread.Sleep(300);
+            dataProcess.DisConnectDevice();
+            Thread.Sleep(500);
+            Assert.False(portOpen());
         }
 
         [Fact]

@@ -81,10 +81,10 @@ namespace AirMotor.Service.Impl
             {
                 // While paused the loop blocks without reading, so another user of the port such
                 // as the firmware upload gets every byte; the carried-over offset is dropped on
-                // resume.
+                // resume, and a stop while paused ends the loop.
                 if (pauseEvent.WaitOne(0))
                 {
-                    resumeEvent.WaitOne();
+                    if (WaitHandle.WaitAny(new WaitHandle[] { resumeEvent, stopEvent }) == 1) break;
                     _recordoffset = 0;
                 }
                 byte[] readbuf = new byte[DEFAULT_BUFSIZE];
@@ -122,8 +122,8 @@ namespace AirMotor.Service.Impl
         {
             if (CurrentSerialPort != null && CurrentSerialPort.IsOpen)
             {
-                byte[] readbuf = new byte[DEFAULT_BUFSIZE];
                 int bytesToRead = CurrentSerialPort.BytesToRead;
+                byte[] readbuf = new byte[bytesToRead];
                 int actualLength = CurrentSerialPort.Read(readbuf, 0, bytesToRead);
                 Console.WriteLine("Clear data size:" + actualLength);
             }
