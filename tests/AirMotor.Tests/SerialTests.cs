@@ -139,7 +139,7 @@ namespace AirMotor.Tests
             device.Send("boot " + received);
 
             dataProcess.PauseStandWork();
-            // forty telemetry frames (1320 bytes) that came in before the reader paused wait in the port
+            // forty telemetry frames (1320 bytes) arrive while the reader is paused and wait in the port
             Thread.Sleep(300);
             device.Send("raw " + string.Join(" ", Enumerable.Repeat(TELEMETRY_FRAME, 40)));
             var result = dataProcess.YmodemUploadFile(firmware);
