@@ -96,9 +96,9 @@ namespace AirMotor.Service.EventData
                     // The stored value is a raw byte, so under 128 means the last good reading was
                     // positive.
                     if (ValueRecord.reference1 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             else
@@ -112,9 +112,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference1 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             return result;
@@ -132,9 +132,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference2 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             else
@@ -147,9 +147,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference2 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             return result;
@@ -167,9 +167,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference4 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             else
@@ -182,9 +182,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference4 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             return result;
@@ -202,9 +202,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference3 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             else
@@ -217,9 +217,9 @@ namespace AirMotor.Service.EventData
                 else
                 {
                     if (ValueRecord.reference3 < 128)
-                        result = (sbyte)127;
+                        result = 127;
                     else
-                        result = (sbyte)-127;
+                        result = -127;
                 }
             }
             return result;
